@@ -1,0 +1,37 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace ZALRERIX.Applications
+{
+    public class OverloadDetector
+    {
+        public IntPtr Output;
+        public IntPtr Input;
+        private double[] peak;
+        private int length;
+
+        public OverloadDetector(int length)
+        {
+            this.length = length;
+            Output = Marshal.AllocHGlobal(1 * 8);
+            peak = new double[1];
+        }
+        public void Free()
+        {
+            Marshal.FreeHGlobal(Output);
+        }
+
+        public void Connect(IntPtr input)
+        {
+            Input = input;
+        }
+        /// <summary>
+        /// The raw overload value is forwarded unscaled.
+        /// </summary>
+        public void Compute()
+        {
+            peak[0] = Detectors.Overload(length, Input);
+            Marshal.Copy(peak, 0, Output, 1);
+        }
+    }
+}
