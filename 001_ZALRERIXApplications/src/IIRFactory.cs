@@ -19,12 +19,12 @@ namespace ZALRERIX.Applications
         /// </returns>
         public Iiir Create(int type,int length, int id)
         {
-            // Type 1 gets length and id, type 3 gets only length and type 2 gets neither; any
-            // other type yields null, so callers must check before calling Initialize.
+            // Type 1 gets length and id, types 2 and 3 get only length; any other type yields
+            // null, so callers must check before calling Initialize.
             switch (type)
             {
                 case 1: return new IIRFloat(length, id);
-                case 2: return new IIRInt();
+                case 2: return new IIRInt(length);
                 case 3: return new IIRCInt(length);
                 default: return null;
             }
@@ -84,8 +84,14 @@ namespace ZALRERIX.Applications
         }
         public class IIRInt : Iiir
         {
+            private int length;
             private BiQuadInt[] biQuadsInt;
             int[][] delayLines;
+
+            public IIRInt(int length)
+            {
+                this.length = length;
+            }
 
             public void Initialize(BiQuad[] biQuads)
             {
@@ -118,7 +124,30 @@ namespace ZALRERIX.Applications
                 
             }
 
-           
+            /// <summary>
+            /// Direct Form II per section: w = x - a1*w1 - a2*w2, y = b0*w + b1*w1 + b2*w2, with
+            /// 64-bit products of the Q30 coefficients and the int delay lines.
+            /// </summary>
+            public unsafe void Iir(IntPtr input, IntPtr output)
+            {
+                double* x = (double*)input;
+                double* y = (double*)output;
+                for (int n = 0; n < length; n++)
+                {
+                    long sample = (long)Math.Round(x[n]);
+                    for (int i = 0; i < biQuadsInt.Length; i++)
+                    {
+                        BiQuadInt q = biQuadsInt[i];
+                        int[] d = delayLines[i];
+                        int w = (int)(sample - (((long)q.a1 * d[0] + (long)q.a2 * d[1]) >> 30));
+                        sample = ((long)q.b0 * w + (long)q.b1 * d[0] + (long)q.b2 * d[1]) >> 30;
+                        d[1] = d[0];
+                        d[0] = w;
+                    }
+                    y[n] = sample;
+                }
+            }
+
             /// <summary>
             /// Fixed-point copy of one section's coefficients.
             /// </summary>
@@ -168,9 +197,29 @@ namespace ZALRERIX.Applications
             {
 
             }
-            public void Iir(IntPtr input, IntPtr output)
+            /// <summary>
+            /// Transposed Direct Form II per section: y = b0*x + s1, s1 = b1*x - a1*y + s2,
+            /// s2 = b2*x - a2*y, the state kept in Q30.
+            /// </summary>
+            public unsafe void Iir(IntPtr input, IntPtr output)
             {
-
+                const int m = 30;
+                double* x = (double*)input;
+                double* y = (double*)output;
+                for (int n = 0; n < length; n++)
+                {
+                    long sample = (long)Math.Round(x[n]);
+                    for (int i = 0; i < nBiQuads; i++)
+                    {
+                        int index = 5 * i;
+                        long acc = intBiQuads[index + 2] * sample + state[2 * i];
+                        long result = (acc + (1L << (m - 1))) >> m;
+                        state[2 * i] = intBiQuads[index + 3] * sample - intBiQuads[index] * result + state[2 * i + 1];
+                        state[2 * i + 1] = intBiQuads[index + 4] * sample - intBiQuads[index + 1] * result;
+                        sample = result;
+                    }
+                    y[n] = sample;
+                }
             }
         }
     }

@@ -52,6 +52,13 @@ namespace ZALRERIX.Applications
     };
 
     /// <summary>
+    /// Element of the results queue that ILANCom hands out.
+    /// </summary>
+    public interface IQueueType
+    {
+    }
+
+    /// <summary>
     /// Interface for lan communication.
     /// </summary>
     public interface ILANCom

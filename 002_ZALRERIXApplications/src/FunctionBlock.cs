@@ -2,7 +2,6 @@ using Android.Media;
 using Android.Provider;
 using Android.Security.Identity;
 using Android.Widget;
-using Calculations;
 using Java.Net;
 using ZALRERIX.Applications;
 using System;

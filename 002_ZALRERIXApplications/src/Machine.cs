@@ -1,7 +1,6 @@
 using System;
 
 using ZALRERIX.Sound;
-using ZALRERIX.Weightings;
 namespace ZALRERIX.Applications
 {
 	/// <summary>
@@ -109,7 +108,7 @@ namespace ZALRERIX.Applications
 			const double lowerCenterFreq3 = 400.0;	
 			const double upperCenterFreq3 = 10000.0;
 			
-			cpbFilters3 = new CPBFilterbank(OctaveFilterType.thirdOctave, 
+			cpbFilters3 = new CPBFilterbank(OctaveFilterType.ThirdOctave, 
 			                                lowerCenterFreq3, 
 			                                upperCenterFreq3, 
 			                                fs);
@@ -129,7 +128,7 @@ namespace ZALRERIX.Applications
 			                                           cpbFilters3.noFilters);
 			
 			// Filterbank octaves 400 Hz to 10 kHz
-			cpbFilters1 = new CPBFilterbank(OctaveFilterType.octave, 
+			cpbFilters1 = new CPBFilterbank(OctaveFilterType.Octave, 
 			                                lowerCenterFreq3, 
 			                                upperCenterFreq3, 
 			                                fs);
@@ -153,7 +152,7 @@ namespace ZALRERIX.Applications
 			const double lowerCenterFreq32000 = 25.0;	
 			const double upperCenterFreq32000 = 315.0;
 			
-			cpbFilters3_2000 = new CPBFilterbank(OctaveFilterType.thirdOctave, 
+			cpbFilters3_2000 = new CPBFilterbank(OctaveFilterType.ThirdOctave, 
 			                                     lowerCenterFreq32000, 
 			                                     upperCenterFreq32000, 
 			                                     fs/24);
@@ -174,7 +173,7 @@ namespace ZALRERIX.Applications
 			                                                cpbFilters3_2000.noFilters);
 
             // Filterbank octaves 25 Hz to 315 Hz
-			cpbFilters1_2000 = new CPBFilterbank(OctaveFilterType.octave, 
+			cpbFilters1_2000 = new CPBFilterbank(OctaveFilterType.Octave, 
 			                                     lowerCenterFreq32000, 
 			                                     upperCenterFreq32000, 
 			                                     fs/24);
@@ -536,10 +535,10 @@ namespace ZALRERIX.Applications
 		/// </summary>
 		public void SetRmsAveragingBB()
 		{
-			rmsDetectorsBroadBandZS.SetAveraging(RMSDetector.Averaging.slow);
-			rmsDetectorsBroadBandZF.SetAveraging(RMSDetector.Averaging.fast);
-			rmsDetectorsBroadBandAS.SetAveraging(RMSDetector.Averaging.slow);
-			rmsDetectorsBroadBandAF.SetAveraging(RMSDetector.Averaging.fast);
+			rmsDetectorsBroadBandZS.SetAveraging(RMSDetector.Averaging.Slow);
+			rmsDetectorsBroadBandZF.SetAveraging(RMSDetector.Averaging.Fast);
+			rmsDetectorsBroadBandAS.SetAveraging(RMSDetector.Averaging.Slow);
+			rmsDetectorsBroadBandAF.SetAveraging(RMSDetector.Averaging.Fast);
 		}
 		
 		/// <summary>

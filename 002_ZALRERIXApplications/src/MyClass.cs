@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Calculations;
 using System.Globalization;
 using Android.Util;
 using Android.App;
