@@ -36,11 +36,19 @@ namespace ZALRERIX.Applications
             int byteIndex = 0;
             while (byteIndex < length16)
             {
-                // Four little-endian bytes at each step are reinterpreted as a float and scaled by
-                // 32768 to 16-bit sample range.
-                int bits = buffer16[byteIndex + 3] << 24 | buffer16[byteIndex + 2] << 16 | buffer16[byteIndex + 1] << 8 | buffer16[byteIndex];
-                float sample = *(float*)(&bits);
-                buffer[sampleIndex] = sample * 32768f;
+                if (increment == 2)
+                {
+                    // Two little-endian bytes at each step are a 16-bit PCM sample.
+                    buffer[sampleIndex] = (short)(buffer16[byteIndex + 1] << 8 | buffer16[byteIndex]);
+                }
+                else
+                {
+                    // Four little-endian bytes at each step are reinterpreted as a float and scaled
+                    // by 32768 to 16-bit sample range.
+                    int bits = buffer16[byteIndex + 3] << 24 | buffer16[byteIndex + 2] << 16 | buffer16[byteIndex + 1] << 8 | buffer16[byteIndex];
+                    float sample = *(float*)(&bits);
+                    buffer[sampleIndex] = sample * 32768f;
+                }
                 sampleIndex++;
                 byteIndex += increment;
             }
