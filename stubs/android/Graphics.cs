@@ -1,6 +1,6 @@
 // Stand-in for Android's drawing (Mono.Android: Android.Graphics). A Canvas draws nothing on a
-// screen; it keeps the rectangles, lines and texts of one drawing so the host can tell what a
-// view shows.
+// screen; it keeps the rectangles and texts of one drawing so the host can tell what a view
+// shows.
 using System.Collections.Generic;
 
 namespace Android.Graphics
@@ -76,7 +76,6 @@ namespace Android.Graphics
     {
         /// <summary>Rectangles as left, top, right, bottom; Filled for a Fill paint (a bar).</summary>
         public readonly List<(float Left, float Top, float Right, float Bottom, bool Filled)> Rects = new List<(float, float, float, float, bool)>();
-        public readonly List<(float StartX, float StartY, float StopX, float StopY)> Lines = new List<(float, float, float, float)>();
         public readonly List<string> Texts = new List<string>();
 
         public void DrawRect(float left, float top, float right, float bottom, Paint paint)
@@ -89,9 +88,9 @@ namespace Android.Graphics
             DrawRect(r.Left, r.Top, r.Right, r.Bottom, paint);
         }
 
+        /// <summary>Lines (grids, ticks, the cursor) are not kept.</summary>
         public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint)
         {
-            Lines.Add((startX, startY, stopX, stopY));
         }
 
         public void DrawText(string text, float x, float y, Paint paint)
