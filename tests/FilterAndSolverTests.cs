@@ -25,14 +25,15 @@ namespace ZALRERIX.Applications.Tests
         public void LSFDecayFitsAThreeSegmentDecay()
         {
             double[] levels = Enumerable.Range(0, 1000).Select(Decay).ToArray();
-            double[] c = LSFDecayTestStart();
-            double[] fit = new LSFDecay().Solve(levels, levels.Length, c);
+            double[] fit = new LSFDecay().Solve(levels, levels.Length, new double[] { 42, 58, 88, 110, 280, 620 });
             double[] expected = { 40, 60, 90, 100, 300, 600 };
             for (int i = 0; i < 6; i++)
                 Assert.InRange(fit[i], expected[i] - 1.5, expected[i] + 1.5);
+            // Started at the answer, the first step already meets the stop test.
+            fit = new LSFDecay().Solve(levels, levels.Length, (double[])expected.Clone());
+            for (int i = 0; i < 6; i++)
+                Assert.InRange(fit[i], expected[i] - 0.01, expected[i] + 0.01);
         }
-
-        private static double[] LSFDecayTestStart() => new double[] { 42, 58, 88, 110, 280, 620 };
 
         [Fact]
         public void SolveNbyNPivotsAndRejectsASingularMatrix()
@@ -81,7 +82,7 @@ namespace ZALRERIX.Applications.Tests
         {
             // The second A-weighting section: a highpass with poles close to z = 1.
             BiQuad q = new BiQuad { a1 = -1.89387049481, a2 = 0.89515976917, b0 = 0.946969696969, b1 = -1.89393939393, b2 = 0.946969696969 };
-            foreach (double f in new[] { 300.0, 1000.0 })
+            foreach (double f in new[] { 50.0, 300.0, 1000.0 })
             {
                 Iiir iir = new IIRFactory().Create(type, 48000, 0);
                 iir.Initialize(new[] { q });

@@ -214,8 +214,10 @@ namespace ZALRERIX.Applications
                         int index = 5 * i;
                         long acc = intBiQuads[index + 2] * sample + state[2 * i];
                         long result = (acc + (1L << (m - 1))) >> m;
-                        state[2 * i] = intBiQuads[index + 3] * sample - intBiQuads[index] * result + state[2 * i + 1];
-                        state[2 * i + 1] = intBiQuads[index + 4] * sample - intBiQuads[index + 1] * result;
+                        // The feedback uses acc, the output at the state's Q30 precision; result,
+                        // rounded to a whole sample, only goes on to the next section.
+                        state[2 * i] = intBiQuads[index + 3] * sample - (long)((Int128)intBiQuads[index] * acc >> m) + state[2 * i + 1];
+                        state[2 * i + 1] = intBiQuads[index + 4] * sample - (long)((Int128)intBiQuads[index + 1] * acc >> m);
                         sample = result;
                     }
                     y[n] = sample;

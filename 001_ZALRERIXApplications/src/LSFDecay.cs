@@ -135,9 +135,8 @@ namespace ZALRERIX.Applications
                 }
             }
 
-            // Returns cnew, which after an accepted step holds the previous parameters and after
-            // the final step is the rejected or converged candidate.
-            return cnew;
+            // Returns c, the last accepted parameters (the start when no step was accepted).
+            return c;
         }
         /// <summary>
         /// at given decay constants returns computed levels from PWL function
