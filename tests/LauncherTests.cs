@@ -58,9 +58,9 @@ namespace ZALRERIX.Applications.Tests
             // A stored file's number follows the highest one in the folder.
             File.WriteAllText(Path.Combine(store, "Measurement7.txt"), "");
             File.WriteAllText(Path.Combine(store, "Measurement2.txt"), "");
-            string screen = Session($"screen;item listViewDevices 0;wait 4;screen;tap labelFolder;folder {store};tap buttonStore;wait 2;tap buttonExit;tap buttonExitYes;screen;quit");
+            string screen = Session($"screen;item listViewDevices 0;wait 4;screen;tap buttonSwap;tap buttonSwap;screen;tap buttonSwap;screen;tap labelFolder;folder {store};tap buttonStore;wait 2;tap buttonExit;tap buttonExitYes;screen;quit");
             string[] screens = screen.Split("layoutRoot RelativeLayout", StringSplitOptions.RemoveEmptyEntries);
-            Assert.Equal(3, screens.Length);
+            Assert.Equal(5, screens.Length);
             Assert.Contains("Built-in microphone", screens[0]);
             Assert.Contains("USB", screens[0]);
             Assert.DoesNotContain("Bluetooth", screens[0]);
@@ -71,6 +71,15 @@ namespace ZALRERIX.Applications.Tests
             Assert.InRange(Level(screens[1], "textView42 TextView"), 107, 107.8);
             Assert.Matches("Elapsed time: [1-9]", screens[1]);
 
+            // SWAP: the 1/3-octave view, the octave view after two taps, then the FFT view, each
+            // with its axes drawn as they appear.
+            string bands = "texts=31.5,63,125,250,500,1 k,2 k,4 k,8 k";
+            Assert.Matches("xAxis3 Xaxis .*" + bands, screens[1]);
+            Assert.Matches("yAxis1 Yaxis .*texts=100,90,80,70,60,50,40,30,20", screens[2]);
+            Assert.Matches("xAxis1 Xaxis .*" + bands, screens[2]);
+            Assert.DoesNotContain("xAxis3", screens[2]);
+            Assert.Matches("yAxisFft Yaxis .*texts=90,80,70,60,50,40,30,20,10", screens[3]);
+
             string stored = File.ReadAllText(Path.Combine(store, "Measurement8.txt"));
             Assert.InRange(Level(stored, "LAS"), 103.8, 104.4);
             string[] lines1000 = stored.Split('\n').Where(line => line.TrimStart().StartsWith("1000 ")).ToArray();
@@ -78,8 +87,8 @@ namespace ZALRERIX.Applications.Tests
             Assert.All(lines1000, line => Assert.InRange(Level(line, "1000(?: Hz)?"), 103.6, 104.6));
 
             // Back at the device list, with the setup saved.
-            Assert.Contains("listViewDevices", screens[2]);
-            Assert.DoesNotContain("layoutMain", screens[2]);
+            Assert.Contains("listViewDevices", screens[4]);
+            Assert.DoesNotContain("layoutMain", screens[4]);
             Assert.True(File.Exists(Path.Combine(home, "Setup.dat")));
         }
 

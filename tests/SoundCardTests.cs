@@ -23,7 +23,8 @@ namespace ZALRERIX.Applications.Tests
         [Fact]
         public void InternalRecorderDecodesSixteenBitSamples()
         {
-            string input = Path.Combine(Path.GetTempPath(), "internal-1khz.raw");
+            string folder = Directory.CreateTempSubdirectory("internal").FullName;
+            string input = Path.Combine(folder, "1khz.raw");
             // Amplitude 8192 in 16-bit units: 6 dB below the simulator's 81.28 dB.
             File.WriteAllBytes(input, SineBytes(0.25, 48000));
             Environment.SetEnvironmentVariable("AAUDIO_INPUT", input);
@@ -35,6 +36,7 @@ namespace ZALRERIX.Applications.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("AAUDIO_INPUT", null);
+                Directory.Delete(folder, true);
             }
         }
 

@@ -64,6 +64,8 @@ namespace Android.App
         public void SetContentView(int layoutResID)
         {
             ContentView = LayoutInflater.From(this).Inflate(layoutResID, null);
+            // The first frame is drawn once the work that set the content is done.
+            new Handler(Looper.MainLooper).Post(() => ContentView.DrawShown());
         }
 
         public View FindViewById(int id)

@@ -1,7 +1,8 @@
 // Stand-in for Android's views and layout inflation (Mono.Android: Android.Views,
 // Android.Views.InputMethods, Android.Util). A view keeps what the layout gives it (id, text,
 // visibility, onClick, numeric layout_width/height as pixels) and draws on Invalidate into a
-// Canvas that keeps the drawing, while it and its parents are visible.
+// Canvas that keeps the drawing, while it and its parents are visible. As on Android, a view that
+// turns visible is drawn with its shown children.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -75,6 +76,7 @@ namespace Android.Views
         private IOnTouchListener touchListener;
         private ViewGroup.LayoutParams layoutParameters;
         private float x, y;
+        private ViewStates visibility;
 
         public View(Context context, IAttributeSet attrs)
         {
@@ -104,7 +106,19 @@ namespace Android.Views
 
         public int Id { get; set; } = NoId;
 
-        public ViewStates Visibility { get; set; }
+        public ViewStates Visibility
+        {
+            get { return visibility; }
+            set
+            {
+                bool appears = value == ViewStates.Visible && visibility != ViewStates.Visible;
+                visibility = value;
+                if (appears)
+                {
+                    DrawShown();
+                }
+            }
+        }
 
         public ViewGroup Parent { get; internal set; }
 
@@ -175,6 +189,16 @@ namespace Android.Views
 
         protected virtual void OnDraw(Canvas canvas)
         {
+        }
+
+        /// <summary>Draws this view and the shown views inside it.</summary>
+        internal void DrawShown()
+        {
+            Invalidate();
+            for (int k = 0; this is ViewGroup group && k < group.ChildCount; k++)
+            {
+                group.GetChildAt(k).DrawShown();
+            }
         }
 
         public virtual View FindViewById(int id)

@@ -29,7 +29,7 @@ namespace Launcher
         }
 
         /// <summary>One session: reads commands until the activity finishes, "quit" or their end.</summary>
-        public static Activity Run(TextReader commands, TextWriter output, bool deny = false)
+        private static void Run(TextReader commands, TextWriter output, bool deny)
         {
             Activity.PermissionAnswer = deny ? Permission.Denied : Permission.Granted;
             Looper.PrepareMainLooper();
@@ -72,7 +72,6 @@ namespace Launcher
                 output.WriteLine("finished");
             }
             output.Flush();
-            return activity;
         }
 
         /// <summary>
@@ -91,6 +90,8 @@ namespace Launcher
             if (words[0] == "folder" && words.Length > 1)
             {
                 string folder = Path.GetFullPath(line.Trim().Substring(6).Trim());
+                // The picker answers with a folder that exists; the user may make a new one there.
+                Directory.CreateDirectory(folder);
                 Intent data = new Intent { Data = Android.Net.Uri.Parse(new System.Uri(folder).AbsoluteUri) };
                 if (!activity.DispatchActivityResult(Result.Ok, data))
                 {
