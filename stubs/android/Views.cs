@@ -192,13 +192,9 @@ namespace Android.Views
         }
 
         /// <summary>Draws this view and the shown views inside it.</summary>
-        internal void DrawShown()
+        internal virtual void DrawShown()
         {
             Invalidate();
-            for (int k = 0; this is ViewGroup group && k < group.ChildCount; k++)
-            {
-                group.GetChildAt(k).DrawShown();
-            }
         }
 
         public virtual View FindViewById(int id)
@@ -268,6 +264,15 @@ namespace Android.Views
         public override View FindViewById(int id)
         {
             return base.FindViewById(id) ?? children.Select(c => c.FindViewById(id)).FirstOrDefault(v => v != null);
+        }
+
+        internal override void DrawShown()
+        {
+            base.DrawShown();
+            foreach (View child in children)
+            {
+                child.DrawShown();
+            }
         }
 
         public class LayoutParams
