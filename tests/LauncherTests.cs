@@ -28,7 +28,7 @@ namespace ZALRERIX.Applications.Tests
 
         public void Dispose() => Directory.Delete(folder, true);
 
-        private string Session(string commands, string microphone = null, bool deny = false)
+        private string Session(string commands, string microphone = null, bool deny = false, string locale = "C")
         {
             ProcessStartInfo start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Launcher.dll")}\"" + (deny ? " --deny" : ""))
             {
@@ -38,6 +38,7 @@ namespace ZALRERIX.Applications.Tests
             };
             start.Environment["HOME"] = home;
             start.Environment["AAUDIO_INPUT"] = microphone ?? input;
+            start.Environment["LC_ALL"] = locale;
             using Process process = Process.Start(start);
             process.ErrorDataReceived += (sender, e) => { };
             process.BeginErrorReadLine();
@@ -49,15 +50,16 @@ namespace ZALRERIX.Applications.Tests
         }
 
         private static double Level(string text, string pattern) =>
-            double.Parse(Regex.Match(text, pattern + @"\s+""?(-?[0-9.]+) dB").Groups[1].Value, CultureInfo.InvariantCulture);
+            double.Parse(Regex.Match(text, pattern + @"\s+""?(-?[0-9.,]+) dB").Groups[1].Value.Replace(',', '.'), CultureInfo.InvariantCulture);
 
         [Fact]
         public void MeasureStoreAndExit()
         {
             string store = Directory.CreateDirectory(Path.Combine(folder, "store")).FullName;
-            // A stored file's number follows the highest one in the folder.
+            // A stored file's number follows the highest one in the folder; other names count as 0.
             File.WriteAllText(Path.Combine(store, "Measurement7.txt"), "");
             File.WriteAllText(Path.Combine(store, "Measurement2.txt"), "");
+            File.WriteAllText(Path.Combine(store, "Measurements.txt"), "");
             string screen = Session($"screen;item listViewDevices 0;wait 4;screen;tap buttonSwap;tap buttonSwap;screen;tap buttonSwap;screen;tap labelFolder;folder {store};tap buttonStore;wait 2;tap buttonExit;tap buttonExitYes;screen;quit");
             string[] screens = screen.Split("layoutRoot RelativeLayout", StringSplitOptions.RemoveEmptyEntries);
             Assert.Equal(5, screens.Length);
@@ -109,9 +111,12 @@ namespace ZALRERIX.Applications.Tests
         [Fact]
         public void SavedSetupComesBackAtTheNextStart()
         {
-            Session("item listViewDevices 0;wait 1;tap textViewSelect1;tap viewLZF;tap buttonExit;tap buttonExitYes;quit");
-            string screen = Session("item listViewDevices 0;wait 1;screen;quit");
+            Session("item listViewDevices 0;wait 1;tap textViewSelect1;tap viewLZF;type systemGain 1.5;tap buttonExit;tap buttonExitYes;quit");
+            // The gain comes back as typed under a locale with a decimal comma, and adds 1.5 dB.
+            string screen = Session("item listViewDevices 0;wait 3;screen;quit", locale: "de_DE.UTF-8");
             Assert.Contains("textViewSelect1 TextView \"LZF\"", screen);
+            Assert.Contains("systemGain MyEditText \"1.5\"", screen);
+            Assert.InRange(Level(screen, "textView12 TextView"), 104.5, 106);
         }
     }
 }

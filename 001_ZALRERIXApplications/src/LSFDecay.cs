@@ -70,8 +70,10 @@ namespace ZALRERIX.Applications
             CalcVector(f, J, vector);
             // This result is overwritten below, so at least one iteration always runs.
             found = VectorLibrary.Max(VectorLibrary.Abs(vector)) < eps1;
-            // The damping starts at tau times the largest diagonal entry of J^T J.
+            // The damping starts at tau times the largest diagonal entry of J^T J, and its growth
+            // factor at 2.
             my = tau * VectorLibrary.MaxDiagonal(matrix);
+            ny = 2.0;
 
             found = false;
             int itNo = 0;

@@ -3,6 +3,7 @@ using Android.Content;
 using Android.Media;
 using Android.Util;
 using Android.Widget;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -70,8 +71,9 @@ namespace ZALRERIX.Applications
                 deviceId = deviceInfo[deviceIndices[index]].Id;
                 myClass.OnStart();
             }
-            catch
+            catch (Exception exc)
             {
+                Log.Verbose("spectrum", exc.Message);
                 myClass.started = false;
                 return;
             }

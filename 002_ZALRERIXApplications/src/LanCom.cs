@@ -356,10 +356,9 @@ namespace ZALRERIX.Applications
                             // The lines follow the header, hence the read starting two doubles in.
                             buffer = new double[n];
                             Marshal.Copy(Input[i][j] + 2 * sizeof(double), buffer, 0, buffer.Length);
-                            // c * c / 2 is integer arithmetic, so for c = 3 it gives 4, not 4.5;
-                            // the offset is the level of that reference in hundredths of a
-                            // decibel.
-                            double offset = 1000 * Math.Log10(c * c / 2);
+                            // The offset is the level of the reference c * c / 2 in hundredths
+                            // of a decibel.
+                            double offset = 1000 * Math.Log10(c * c / 2.0);
                             for (int k = 0; k < n; k++)
                             {
                                 // A zero line gives negative infinity, which the clamp turns into

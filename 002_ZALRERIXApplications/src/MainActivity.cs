@@ -51,12 +51,12 @@ namespace ZALRERIX.Applications
         }
 
         /// <summary>
-        /// Only the first result is checked, since a single permission is requested; refusing it
-        /// closes the activity.
+        /// Only the first result is checked, since a single permission is requested; refusing it,
+        /// or a cancelled request with no result, closes the activity.
         /// </summary>
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResult)
         {
-            if (grantResult[0] == Permission.Granted)
+            if (grantResult.Length > 0 && grantResult[0] == Permission.Granted)
             {
                 myClass.Startup();
             }

@@ -554,7 +554,7 @@ namespace ZALRERIX.Applications
                     nFftAverages = binReader.ReadInt32();
                     sysGain = binReader.ReadDouble();
                     fftAveraging.Text = nFftAverages.ToString();
-                    systemGain.Text = sysGain.ToString();
+                    systemGain.Text = sysGain.ToString(CultureInfo.InvariantCulture);
                     Log.Verbose("Cegis", "stream pos before singles " + setupFileStream.Position.ToString());
                     Single lowLevel = binReader.ReadSingle();
                     Single range = binReader.ReadSingle();
@@ -694,7 +694,8 @@ namespace ZALRERIX.Applications
                         {
                             if (name.StartsWith(monkeyFilename))
                             {
-                                int val = Int32.Parse(name.Substring(monkeyFilename.Length, idx - monkeyFilename.Length));
+                                // A name with no plain number after the base name counts as 0.
+                                Int32.TryParse(name.Substring(monkeyFilename.Length, idx - monkeyFilename.Length), out int val);
                                 if (val > nMeasurement) nMeasurement = val;
                             }
                         }

@@ -25,8 +25,8 @@ namespace ZALRERIX.Applications
         }
 
         /// <summary>
-        /// Blocks until a whole block of length16 bytes has arrived. End of stream, or more than
-        /// 100 extra partial reads, throws so the caller can stop.
+        /// Blocks until a whole block of length16 bytes has arrived. End of stream, or a block
+        /// still short after 100 extra partial reads, throws so the caller can stop.
         /// </summary>
         protected override void Read()
         {
@@ -48,7 +48,7 @@ namespace ZALRERIX.Applications
                 attempts++;
             }
 
-            if (attempts >= 100)
+            if (received < length16)
             {
                 throw new Exception("No data from Launchpad");
             }
@@ -56,7 +56,8 @@ namespace ZALRERIX.Applications
 
         /// <summary>
         /// Sending byte 48 and then draining the stream until it ends lets the far end finish
-        /// before the socket closes. Errors are only logged so Output is always freed.
+        /// before the socket closes. Errors are only logged and close the socket, so Output is
+        /// always freed.
         /// </summary>
         public override void Dispose()
         {
@@ -76,6 +77,7 @@ namespace ZALRERIX.Applications
             catch (Exception e)
             {
                 Log.Verbose("spectrum", e.Message);
+                socket?.Close();
             }
             Free();
         }
