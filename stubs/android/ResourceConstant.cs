@@ -1,5 +1,5 @@
 // Stand-in for the resource designer that the Android build generates from
-// 002_ZALRERIXApplications/Resources: one constant per resource, Android-style numbers.
+// ZALRERIX.Applications/Resources: one constant per resource, Android-style numbers.
 // The stand-in's inflater maps "@+id/NAME" to Id.NAME and SetContentView maps a Layout
 // constant back to its file name, both by reflection.
 namespace _Microsoft.Android.Resource.Designer
