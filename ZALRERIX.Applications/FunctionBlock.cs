@@ -201,13 +201,13 @@ namespace ZALRERIX.Applications
         }
 
         /// <summary>
-        /// Returns true while running, the opposite of what the name suggests.
+        /// Returns true while running.
         /// </summary>
-        public bool getPause()
+        public bool getRunning()
         {
             return running;
         }
-        public void setPause(bool value)
+        public void setRunning(bool value)
         {
             running = value;
         }

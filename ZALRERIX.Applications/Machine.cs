@@ -149,12 +149,12 @@ namespace ZALRERIX.Applications
 			// Filter bank 25 Hz to 315 Hz
             cpbResampling = new Resampling2000(length);
 
-			const double lowerCenterFreq32000 = 25.0;	
-			const double upperCenterFreq32000 = 315.0;
+			const double lowerCenterFreq3_2000 = 25.0;	
+			const double upperCenterFreq3_2000 = 315.0;
 			
 			cpbFilters3_2000 = new CPBFilterbank(OctaveFilterType.ThirdOctave, 
-			                                     lowerCenterFreq32000, 
-			                                     upperCenterFreq32000, 
+			                                     lowerCenterFreq3_2000, 
+			                                     upperCenterFreq3_2000, 
 			                                     fs/24);
 			// The low bank runs on a block 24 times shorter. For example, fs = 48000 gives 2000 Hz
 			// and length = 4800 gives 200 samples. Both fs and length should divide by 24, or the
@@ -174,8 +174,8 @@ namespace ZALRERIX.Applications
 
             // Filterbank octaves 25 Hz to 315 Hz
 			cpbFilters1_2000 = new CPBFilterbank(OctaveFilterType.Octave, 
-			                                     lowerCenterFreq32000, 
-			                                     upperCenterFreq32000, 
+			                                     lowerCenterFreq3_2000, 
+			                                     upperCenterFreq3_2000, 
 			                                     fs/24);
 			cpbFilters1_2000.Initialize(1, length/24);
 

@@ -422,8 +422,8 @@ namespace ZALRERIX.Applications
         }
         public void onPC()
         {
-            functionBlock.setPause(!functionBlock.getPause());
-            if (functionBlock.getPause())
+            functionBlock.setRunning(!functionBlock.getRunning());
+            if (functionBlock.getRunning())
                 this.buttonPC.Text = "PAUSE";
             else
                 this.buttonPC.Text = "CONT.";
@@ -836,7 +836,7 @@ namespace ZALRERIX.Applications
         {
             CheckIphone();
             functionBlock.Reset();
-            functionBlock.setPause(true);
+            functionBlock.setRunning(true);
             deviceAvailable = true;
             machineThread = new Thread(MachineGo);
             machineThread.Name = "Machine";

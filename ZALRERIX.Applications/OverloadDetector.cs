@@ -7,14 +7,14 @@ namespace ZALRERIX.Applications
     {
         public IntPtr Output;
         public IntPtr Input;
-        private double[] peak;
+        private double[] overload;
         private int length;
 
         public OverloadDetector(int length)
         {
             this.length = length;
             Output = Marshal.AllocHGlobal(1 * 8);
-            peak = new double[1];
+            overload = new double[1];
         }
         public void Free()
         {
@@ -30,8 +30,8 @@ namespace ZALRERIX.Applications
         /// </summary>
         public void Compute()
         {
-            peak[0] = Detectors.Overload(length, Input);
-            Marshal.Copy(peak, 0, Output, 1);
+            overload[0] = Detectors.Overload(length, Input);
+            Marshal.Copy(overload, 0, Output, 1);
         }
     }
 }

@@ -17,15 +17,15 @@ namespace ZALRERIX.Applications
         /// <summary>
         /// Input and output buffer lengths
         /// </summary>
-        private int inpudLength;
+        private int inputLength;
         private int outputLength;
 
         /// <summary>
         /// Constructor class.
         /// </summary>
-        public Squarer(int inpuLength, int outputLength)
+        public Squarer(int inputLength, int outputLength)
         {
-            this.inpudLength = inpuLength;
+            this.inputLength = inputLength;
             this.outputLength = outputLength;
             // The buffer holds twice outputLength doubles. Free must be called to release it.
             Output = Marshal.AllocHGlobal(outputLength * 2 * sizeof(double));
@@ -51,7 +51,7 @@ namespace ZALRERIX.Applications
         {
             // Connect must be called before the first Compute; otherwise Input is still the
             // default zero pointer.
-            Detectors.Square(inpudLength, Input, outputLength, Output);
+            Detectors.Square(inputLength, Input, outputLength, Output);
         }
     }
 }

@@ -12,20 +12,20 @@ namespace ZALRERIX.Applications
         public static double[] Sqrt(double[] input)
         {
             // Negative elements give NaN, following Math.Sqrt.
-            double[] mulres = new double[input.Length];
+            double[] res = new double[input.Length];
             for (int jr = 0; jr < input.Length; ++jr)
-                mulres[jr] = Math.Sqrt(input[jr]);
-            return mulres;
+                res[jr] = Math.Sqrt(input[jr]);
+            return res;
         }
         /// <summary>
         /// function return absolute value of each element of input vector.
         /// </summary>
         public static double[] Abs(double[] input)
         {
-            double[] mulres = new double[input.Length];
+            double[] res = new double[input.Length];
             for (int jr = 0; jr < input.Length; ++jr)
-                mulres[jr] = Math.Abs(input[jr]);
-            return mulres;
+                res[jr] = Math.Abs(input[jr]);
+            return res;
         }
         /// <summary>
         /// Scale vector by a scalar..
