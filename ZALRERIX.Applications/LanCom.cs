@@ -174,7 +174,7 @@ namespace ZALRERIX.Applications
                                 if (temp > short.MaxValue) temp = short.MaxValue;
                                 // The second slot continues after the bands of the first, so its
                                 // indices are offset by the first slot's pointer count.
-                                queueElement.rmsSpectrum1[j + Input[0].Length][k] = (short)temp;
+                                queueElement.rmsSpectrum1[j + Input[(int)ExpectedInput.rmsSpectrum1].Length][k] = (short)temp;
                             }
                             break;
                         case (int)ExpectedInput.rmsSpectrum3:
@@ -198,7 +198,7 @@ namespace ZALRERIX.Applications
                                 temp += systemGain;
                                 if (temp < short.MinValue) temp = short.MinValue;
                                 if (temp > short.MaxValue) temp = short.MaxValue;
-                                queueElement.rmsSpectrum3[j + Input[2].Length][k] = (short)temp;
+                                queueElement.rmsSpectrum3[j + Input[(int)ExpectedInput.rmsSpectrum3].Length][k] = (short)temp;
                             }
                             break;
                         case (int)ExpectedInput.leqSpectrum1:
@@ -217,7 +217,7 @@ namespace ZALRERIX.Applications
                             temp += systemGain;
                             if (temp < short.MinValue) temp = short.MinValue;
                             if (temp > short.MaxValue) temp = short.MaxValue;
-                            queueElement.leqSpectrum1[j + Input[4].Length] = (short)temp;
+                            queueElement.leqSpectrum1[j + Input[(int)ExpectedInput.leqSpectrum1].Length] = (short)temp;
                             break;
                         case (int)ExpectedInput.leqSpectrum3:
                             buffer = new double[1];
@@ -235,7 +235,7 @@ namespace ZALRERIX.Applications
                             temp += systemGain;
                             if (temp < short.MinValue) temp = short.MinValue;
                             if (temp > short.MaxValue) temp = short.MaxValue;
-                            queueElement.leqSpectrum3[j + Input[6].Length] = (short)temp;
+                            queueElement.leqSpectrum3[j + Input[(int)ExpectedInput.leqSpectrum3].Length] = (short)temp;
                             break;
                         case (int)ExpectedInput.rmsZS:
                             buffer = new double[2];

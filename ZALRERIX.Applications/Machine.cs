@@ -335,38 +335,38 @@ namespace ZALRERIX.Applications
 			//#-----------------------------
 			// Connections for network
 			//#-----------------------------
-			lanCom.Connect(rmsDetectorsSpectra1_2000.Output, 0);
-			lanCom.Connect(rmsDetectorsSpectra1.Output, 1);
-			lanCom.Connect(rmsDetectorsSpectra3_2000.Output, 2);
-			lanCom.Connect(rmsDetectorsSpectra3.Output, 3);
+			lanCom.Connect(rmsDetectorsSpectra1_2000.Output, (int)ExpectedInput.rmsSpectrum1);
+			lanCom.Connect(rmsDetectorsSpectra1.Output, (int)ExpectedInput.rmsSpectrum1 + 1);
+			lanCom.Connect(rmsDetectorsSpectra3_2000.Output, (int)ExpectedInput.rmsSpectrum3);
+			lanCom.Connect(rmsDetectorsSpectra3.Output, (int)ExpectedInput.rmsSpectrum3 + 1);
 			
-			lanCom.Connect(leqDetectorsSpectra1_2000.Output, 4);
-			lanCom.Connect(leqDetectorsSpectra1.Output, 5);
-			lanCom.Connect(leqDetectorsSpectra3_2000.Output, 6);
-			lanCom.Connect(leqDetectorsSpectra3.Output, 7);
+			lanCom.Connect(leqDetectorsSpectra1_2000.Output, (int)ExpectedInput.leqSpectrum1);
+			lanCom.Connect(leqDetectorsSpectra1.Output, (int)ExpectedInput.leqSpectrum1 + 1);
+			lanCom.Connect(leqDetectorsSpectra3_2000.Output, (int)ExpectedInput.leqSpectrum3);
+			lanCom.Connect(leqDetectorsSpectra3.Output, (int)ExpectedInput.leqSpectrum3 + 1);
 
 			// RMS
-			lanCom.Connect(rmsDetectorsBroadBandZS.Output, 8);
-			lanCom.Connect(rmsDetectorsBroadBandZF.Output, 9);
-			lanCom.Connect(rmsDetectorsBroadBandAS.Output, 10);
-			lanCom.Connect(rmsDetectorsBroadBandAF.Output, 11);
+			lanCom.Connect(rmsDetectorsBroadBandZS.Output, (int)ExpectedInput.rmsZS);
+			lanCom.Connect(rmsDetectorsBroadBandZF.Output, (int)ExpectedInput.rmsZF);
+			lanCom.Connect(rmsDetectorsBroadBandAS.Output, (int)ExpectedInput.rmsAS);
+			lanCom.Connect(rmsDetectorsBroadBandAF.Output, (int)ExpectedInput.rmsAF);
 			
 			// Leq
-			lanCom.Connect(leqDetectorsBroadBandZ.Output, 12);
-			lanCom.Connect(leqDetectorsBroadBandA.Output, 13);
+			lanCom.Connect(leqDetectorsBroadBandZ.Output, (int)ExpectedInput.leqZ);
+			lanCom.Connect(leqDetectorsBroadBandA.Output, (int)ExpectedInput.leqA);
 
 			// Peak
-			lanCom.Connect(peakDetectorsBroadBand.Output, 14);
+			lanCom.Connect(peakDetectorsBroadBand.Output, (int)ExpectedInput.peak);
 			
 			// Statistics
-			lanCom.Connect(statisticsDetectorZ.Output, 15);
-			lanCom.Connect(statisticsDetectorA.Output, 16);
+			lanCom.Connect(statisticsDetectorZ.Output, (int)ExpectedInput.statisticsZ);
+			lanCom.Connect(statisticsDetectorA.Output, (int)ExpectedInput.statisticsA);
 			
 			// Overload
-			lanCom.Connect(overloadDetector.Output, 17);
+			lanCom.Connect(overloadDetector.Output, (int)ExpectedInput.overload);
 			
 			// Autospectrum
-			lanCom.Connect(fft.Output, 18);
+			lanCom.Connect(fft.Output, (int)ExpectedInput.autospectrum);
 		}
 		
 		/// <summary>

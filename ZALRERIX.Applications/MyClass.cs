@@ -263,10 +263,10 @@ namespace ZALRERIX.Applications
             fftAveraging.AddTextChangedListener(keyListener);
             systemGain.AddTextChangedListener(keyListener2);
             string[] dropdownItems = new string[] { "1 Hz", "2 Hz", "5 Hz", "10 Hz" };
-            ArrayAdapter<string> adapterDf = new ArrayAdapter<string>(activity, 2131427358, dropdownItems);
+            ArrayAdapter<string> adapterDf = new ArrayAdapter<string>(activity, Resource.Layout.simple_list_item_minimal_text1, dropdownItems);
             dropdownDf.Adapter = adapterDf;
             dropdownItems = new string[] { "Fast", "Slow" };
-            ArrayAdapter<string> adapterFs = new ArrayAdapter<string>(activity, 2131427358, dropdownItems);
+            ArrayAdapter<string> adapterFs = new ArrayAdapter<string>(activity, Resource.Layout.simple_list_item_minimal_text1, dropdownItems);
             dropdownFs.Adapter = adapterFs;
             Dropdown listener = new Dropdown(this);
             dropdownFs.OnItemSelectedListener = listener;

@@ -100,7 +100,7 @@ namespace _Microsoft.Android.Resource.Designer
         public static class Layout
         {
             public const int activity_main = 0x7f0b001c;
-            public const int simple_list_item_minimal_text1 = 0x7f0b001e; // 2131427358, the number MyClass passes for its dropdowns
+            public const int simple_list_item_minimal_text1 = 0x7f0b001e; // 2131427358, the layout of MyClass's dropdowns
         }
 
         public static class String
