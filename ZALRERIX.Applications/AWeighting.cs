@@ -17,8 +17,7 @@ namespace ZALRERIX.Applications
         {
             // Output holds length doubles, so each Compute needs Input to supply the same count.
             Output = Marshal.AllocHGlobal(length * sizeof(double));
-            IIRFactory IIRFactory = new();
-            iir = IIRFactory.Create(1, length, id);
+            iir = new IIRFactory().Create(1, length, id);
             biQuads = new BiQuad[3];
             // Every section must exist before its fields are set. a0 stays 0 here, unlike the
             // four-argument BiQuad constructor.

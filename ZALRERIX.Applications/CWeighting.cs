@@ -15,8 +15,7 @@ namespace ZALRERIX.Applications
         public CWeighting(int length, int id)
         {
             Output = Marshal.AllocHGlobal(length * sizeof(double));
-            IIRFactory IIRFactory = new();
-            iir = IIRFactory.Create(1, length, id);
+            iir = new IIRFactory().Create(1, length, id);
             biQuads = new BiQuad[3];
             for (int i = 0; i < biQuads.Length; i++)
             {

@@ -87,8 +87,7 @@ namespace ZALRERIX.Applications
         /// </summary>
         public static Complex Div(double d, Complex c)
         {
-            double c2 = ((c.re * c.re) + (c.im * c.im));
-            return Div(Mul(Conjugate(c), d), c2);
+            return Div(Mul(Conjugate(c), d), ((c.re * c.re) + (c.im * c.im)));
         }
         /// <summary>
         /// A zero divisor gives infinite or NaN parts, not an exception.

@@ -44,7 +44,7 @@ namespace ZALRERIX.Applications
                 }
             }
 
-            string[] array = inputDevices.Select(i => $"{i}").ToArray();
+            string[] array = inputDevices.ToArray();
 
             // Set the ListView's adapter
             ArrayAdapter<string> adapter = new ArrayAdapter<string>(activity, Resource.Layout.simple_list_item_minimal_text1, array);

@@ -335,8 +335,7 @@ namespace ZALRERIX.Applications
         {
             double[] t = VectorLibrary.Scale(hlm, my);
             t = VectorLibrary.Summa(t, VectorLibrary.Scale(vector, -1.0));
-            double l = VectorLibrary.Dot(hlm, t);
-            return  0.5 * l;
+            return  0.5 * VectorLibrary.Dot(hlm, t);
         }
 
     }

@@ -165,7 +165,6 @@ namespace ZALRERIX.Applications
         private void SetView(View view, float bottom, float scale)
         {
             int left = (int)view.GetX();
-            float top0 = view.GetY();
             int height0 = view.Height;
             RelativeLayout.LayoutParams p = new RelativeLayout.LayoutParams(view.Width, (int)(height0 * scale));
             p.SetMargins(left, (int)(bottom - height0 * scale), 0, 0);

@@ -559,7 +559,7 @@ namespace ZALRERIX.Applications
                     Single lowLevel = binReader.ReadSingle();
                     Single range = binReader.ReadSingle();
                     Single highLevel = lowLevel + range;
-                    int nTics = (int)System.Math.Round((float)range / 10.0f + 1.0f);
+                    int nTics = (int)System.Math.Round(range / 10.0f + 1.0f);
                     yAxis3.highLevel = highLevel;
                     yAxis3.nTics = nTics;
                     yAxis3.Invalidate();
@@ -567,7 +567,7 @@ namespace ZALRERIX.Applications
                     lowLevel = binReader.ReadSingle();
                     range = binReader.ReadSingle();
                     highLevel = lowLevel + range;
-                    nTics = (int)System.Math.Round((float)range / 10.0f + 1.0f);
+                    nTics = (int)System.Math.Round(range / 10.0f + 1.0f);
                     yAxis1.highLevel = highLevel;
                     yAxis1.nTics = nTics;
                     yAxis1.Invalidate();
@@ -575,7 +575,7 @@ namespace ZALRERIX.Applications
                     lowLevel = binReader.ReadSingle();
                     range = binReader.ReadSingle();
                     highLevel = lowLevel + range;
-                    nTics = (int)System.Math.Round((float)range / 10.0f + 1.0f);
+                    nTics = (int)System.Math.Round(range / 10.0f + 1.0f);
                     yAxisFft.highLevel = highLevel;
                     yAxisFft.nTics = nTics;
                     yAxisFft.Invalidate();
@@ -590,9 +590,7 @@ namespace ZALRERIX.Applications
                             listByte.Add(tempB);
                             tempB = binReader.ReadByte();
                         }
-                        byte[] bytes = listByte.ToArray();
-                        string s = Encoding.Default.GetString(bytes);
-                        positionViews[i] = s;
+                        positionViews[i] = Encoding.Default.GetString(listByte.ToArray());
                     }
                     textView11.Text = positionViews[0];
                     textView21.Text = positionViews[1];
@@ -801,7 +799,7 @@ namespace ZALRERIX.Applications
             if (instance == null)
             {
                 instance = new MyClass();
-                (instance as MyClass).Init();
+                instance.Init();
             }
             return instance;
         }

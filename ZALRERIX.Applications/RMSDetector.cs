@@ -134,9 +134,6 @@ namespace ZALRERIX.Applications
             // Call DSP function with unmanaged input.
             Detectors.Rms(inputLength, Input, rmsOutput, dose, doseMax, maxPos, dBiQuads, noOutputs, state);
 
-            // Pass on output.
-            double[] rmsdata = new double[inputLength];
-            Marshal.Copy(rmsOutput, rmsdata, 0, inputLength);
             // dose, doseMax and maxPos are read only after Detectors.Rms has filled them for this
             // block. The TodB10000 result is divided by 100 before output.
             for (int n = 0; n < noOutputs; ++n)

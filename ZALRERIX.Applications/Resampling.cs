@@ -13,12 +13,10 @@ namespace ZALRERIX.Applications
         /// </summary>
         public static unsafe nint Init(int down, int up, double[] coef)
         {
-            nint state;
             fixed (double* coefPointer = coef)
             {
-                state = InitC(down, up, coef.Length, coefPointer); 
+                return InitC(down, up, coef.Length, coefPointer); 
             }
-            return state;
         }
         /// <summary>
         /// Releases a handle returned by Init. Call it once per handle.

@@ -46,8 +46,7 @@ namespace ZALRERIX.Applications
             {
                 // The phase grows by a fixed step per sample. count is never reset, so consecutive
                 // blocks join without a phase jump. Peak amplitude is 16384.
-                double x = 0.1308996938995747 * count;
-                data[jr] = 16384 * Math.Sin(x);
+                data[jr] = 16384 * Math.Sin(0.1308996938995747 * count);
                 ++count;
             }
             Marshal.Copy(data, 0, OutputDat, length);

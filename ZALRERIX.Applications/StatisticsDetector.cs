@@ -67,8 +67,6 @@ namespace ZALRERIX.Applications
         /// </summary>
         public void Compute()
         {
-            double[] data = new double[length];
-            Marshal.Copy(Input, data, 0, length);
             Statistics.Distribution(length, Input, distribution, lnValues, lnPercentages, range, state);
             Marshal.Copy(lnValues, 0, Output, lnValues.Length);
         }
