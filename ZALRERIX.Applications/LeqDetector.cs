@@ -30,8 +30,8 @@ namespace ZALRERIX.Applications
         }
         public void Compute() 
         {
-            // The detector result is converted to hundredths of a dB and divided by 100 to give
-            // dB.
+            // The detector result is converted to ten-thousandths of a dB and divided by 100 to
+            // give hundredths.
             leq[0] = DB10000.TodB10000(Detectors.Leq(nSquare, Input)) / 100;
             Marshal.Copy(leq, 0, Output, 1);
          }

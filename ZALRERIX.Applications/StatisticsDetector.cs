@@ -80,7 +80,7 @@ namespace ZALRERIX.Applications
             Statistics.Reset(distribution, range);
         }
         /// <summary>
-        /// Paint counter.
+        /// Pauses or continues the statistics.
         /// </summary>
         public void PC()
         {
