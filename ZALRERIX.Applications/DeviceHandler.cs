@@ -5,7 +5,6 @@ using Android.Util;
 using Android.Widget;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace ZALRERIX.Applications
 {
